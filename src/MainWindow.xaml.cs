@@ -99,7 +99,7 @@ namespace BELMENIA
             }
             else
             {
-                // For a tall field with SignType.Normal, neither branch runs. The signs are not
+                // For a tall field with SignType.Line, neither branch runs. The signs are not
                 // swapped, so the current sign is faded out and then shown again where it already
                 // is.
                 if (CONFIG_SignType == SignType.Check)
@@ -139,7 +139,7 @@ namespace BELMENIA
             newSign = tmp;
 
             // 新しいサインのプロパティをセットアップする
-            newSign.SignType = SignType.Normal;
+            newSign.SignType = SignType.Line;
             // Position is set at once because the sign is about to fade in. Animating from its
             // last spot would make it slide across the screen.
             SetLineSignPosition(arg_focusedRect, true);
@@ -289,7 +289,7 @@ namespace BELMENIA
 
                 // Switching from check or none back to a line swaps windows. If the sign is
                 // already a line, it only animates to the new rectangle.
-                if (newSign.SignType != SignType.Normal)
+                if (newSign.SignType != SignType.Line)
                 {
                     ChangeToLineSign(arg_focusedRect);
                     oldSign.HideWithAnimation();
@@ -582,19 +582,6 @@ namespace BELMENIA
         }
     }
 
-    public enum SignType
-    {
-        Normal,
-        Check,
-        None,
-    }
-
-    public enum SignForm
-    {
-        Area,
-        Line,
-    }
-
     public delegate void UnmanagedAutomationEventHandler(UnmanagedAutomationElement unmanagedElement);
     public delegate void UnmanagedFocusChangedEventHandler(UnmanagedAutomationElement unmanagedElement);
     public delegate void UnmanagedPropertyChangedEventHandler(UnmanagedAutomationElement unmanagedElement);
@@ -656,6 +643,109 @@ namespace UIAutomationClient
         void HandleAutomationEvent([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement sender, [System.Runtime.InteropServices.InAttribute()] int eventId);
     }
 
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("944de083-8fb8-45cf-bcb7-c477acb2f897", "UIAutomationClient.TreeScope")]
+    public enum TreeScope
+    {
+        TreeScope_Element = 1,
+        TreeScope_Children = 2,
+        TreeScope_Descendants = 4,
+        TreeScope_Parent = 8,
+        TreeScope_Ancestors = 16,
+        TreeScope_Subtree = 7
+    }
+
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("944de083-8fb8-45cf-bcb7-c477acb2f897", "UIAutomationClient.tagPOINT")]
+    public struct tagPOINT
+    {
+        public int x;
+        public int y;
+    }
+
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+    [System.Runtime.InteropServices.GuidAttribute("b32a92b5-bc25-4078-9c08-d7ee95c48e03")]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    public interface IUIAutomationCacheRequest
+    {
+    }
+
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+    [System.Runtime.InteropServices.GuidAttribute("30cbe57d-d9d0-452a-ab13-7ac5ac4825ee")]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    public interface IUIAutomation
+    {
+
+        int CompareElements([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement el1, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement el2);
+
+        void CompareRuntimeIds();
+        void GetRootElement();
+        void ElementFromHandle();
+        void ElementFromPoint();
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        IUIAutomationElement GetFocusedElement();
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        IUIAutomationElement GetRootElementBuildCache([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest);
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        IUIAutomationElement ElementFromHandleBuildCache([System.Runtime.InteropServices.InAttribute()] System.IntPtr hwnd, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest);
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        IUIAutomationElement ElementFromPointBuildCache([System.Runtime.InteropServices.InAttribute()] tagPOINT pt, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest);
+
+        void GetFocusedElementBuildCache();
+        void CreateTreeWalker();
+        void ControlViewWalker();
+        void ContentViewWalker();
+        void RawViewWalker();
+        void RawViewCondition();
+        void ControlViewCondition();
+        void ContentViewCondition();
+
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        IUIAutomationCacheRequest CreateCacheRequest();
+
+        void CreateTrueCondition();
+        void CreateFalseCondition();
+        void CreatePropertyCondition();
+        void CreatePropertyConditionEx();
+        void CreateAndCondition();
+        void CreateAndConditionFromArray();
+        void CreateAndConditionFromNativeArray();
+        void CreateOrCondition();
+        void CreateOrConditionFromArray();
+        void CreateOrConditionFromNativeArray();
+        void CreateNotCondition();
+
+        void AddAutomationEventHandler([System.Runtime.InteropServices.InAttribute()] int eventId, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement element, [System.Runtime.InteropServices.InAttribute()] TreeScope scope, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationEventHandler handler);
+
+        void RemoveAutomationEventHandler([System.Runtime.InteropServices.InAttribute()] int eventId, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement element, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationEventHandler handler);
+
+        void AddPropertyChangedEventHandlerNativeArray();
+
+        void AddPropertyChangedEventHandler([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement element, [System.Runtime.InteropServices.InAttribute()] TreeScope scope, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationPropertyChangedEventHandler handler, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.SafeArray, SafeArraySubType = System.Runtime.InteropServices.VarEnum.VT_I4)] int[] propertyArray);
+
+        void RemovePropertyChangedEventHandler([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement element, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationPropertyChangedEventHandler handler);
+
+        void AddStructureChangedEventHandler([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement element, [System.Runtime.InteropServices.InAttribute()] TreeScope scope, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationStructureChangedEventHandler handler);
+
+        void RemoveStructureChangedEventHandler([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationElement element, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationStructureChangedEventHandler handler);
+
+        void AddFocusChangedEventHandler([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationCacheRequest cacheRequest, [System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationFocusChangedEventHandler handler);
+
+        void RemoveFocusChangedEventHandler([System.Runtime.InteropServices.InAttribute()]  [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] IUIAutomationFocusChangedEventHandler handler);
+
+        void RemoveAllEventHandlers();
+    }
+
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.GuidAttribute("ff48dba4-60ef-4201-aa87-54103eef594e")]
+    public class CUIAutomation
+    {
+    }
+
     [System.Runtime.InteropServices.ComImport()]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
     [System.Runtime.InteropServices.GuidAttribute("d22108aa-8ac5-49a5-837b-37bbb3d7591e")]
@@ -665,13 +755,94 @@ namespace UIAutomationClient
 
         void SetFocus();
 
+        void GetRuntimeId();
+        void FindFirst();
+        void FindAll();
+        void FindFirstBuildCache();
+        void FindAllBuildCache();
+        void BuildUpdatedCache();
+        void GetCurrentPropertyValue();
+
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)]
         object GetCurrentPropertyValueEx([System.Runtime.InteropServices.InAttribute()] int propertyId, [System.Runtime.InteropServices.InAttribute()] int ignoreDefaultValue);
+
+        void GetCachedPropertyValue();
+        void GetCachedPropertyValueEx();
+        void GetCurrentPatternAs();
+        void GetCachedPatternAs();
+        void GetCurrentPattern();
+        void GetCachedPattern();
+        void GetCachedParent();
+        void GetCachedChildren();
+        void CurrentProcessId();
+        void CurrentControlType();
+        void CurrentLocalizedControlType();
+        void CurrentName();
+        void CurrentAcceleratorKey();
+        void CurrentAccessKey();
 
         int CurrentHasKeyboardFocus
         {
             get;
         }
+
+        void CurrentIsKeyboardFocusable();
+        void CurrentIsEnabled();
+        void CurrentAutomationId();
+        void CurrentClassName();
+        void CurrentHelpText();
+        void CurrentCulture();
+        void CurrentIsControlElement();
+        void CurrentIsContentElement();
+        void CurrentIsPassword();
+        void CurrentNativeWindowHandle();
+        void CurrentItemType();
+        void CurrentIsOffscreen();
+        void CurrentOrientation();
+        void CurrentFrameworkId();
+        void CurrentIsRequiredForForm();
+        void CurrentItemStatus();
+        void CurrentBoundingRectangle();
+        void CurrentLabeledBy();
+        void CurrentAriaRole();
+        void CurrentAriaProperties();
+        void CurrentIsDataValidForForm();
+        void CurrentControllerFor();
+        void CurrentDescribedBy();
+        void CurrentFlowsTo();
+        void CurrentProviderDescription();
+        void CachedProcessId();
+        void CachedControlType();
+        void CachedLocalizedControlType();
+        void CachedName();
+        void CachedAcceleratorKey();
+        void CachedAccessKey();
+        void CachedHasKeyboardFocus();
+        void CachedIsKeyboardFocusable();
+        void CachedIsEnabled();
+        void CachedAutomationId();
+        void CachedClassName();
+        void CachedHelpText();
+        void CachedCulture();
+        void CachedIsControlElement();
+        void CachedIsContentElement();
+        void CachedIsPassword();
+        void CachedNativeWindowHandle();
+        void CachedItemType();
+        void CachedIsOffscreen();
+        void CachedOrientation();
+        void CachedFrameworkId();
+        void CachedIsRequiredForForm();
+        void CachedItemStatus();
+        void CachedBoundingRectangle();
+        void CachedLabeledBy();
+        void CachedAriaRole();
+        void CachedAriaProperties();
+        void CachedIsDataValidForForm();
+        void CachedControllerFor();
+        void CachedDescribedBy();
+        void CachedFlowsTo();
+        void CachedProviderDescription();
 
         int GetClickablePoint(out tagPOINT clickable);
     }

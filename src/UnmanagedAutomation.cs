@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Automation;
 using UIAutomationClient;
+using TreeScope = System.Windows.Automation.TreeScope;
 
 namespace BELMENIA
 {

@@ -91,7 +91,7 @@ namespace BELMENIA
 
             IntPtr ret = Win32.ImmGetDefaultIMEWnd((IntPtr)GUIInfo.hwndFocus);
             // IMC_GETOPENSTATUS answers nonzero while the IME is open.
-            IntPtr hRet = Win32.SendMessage(ret, (UInt32)Win32.WindowsMessages.WM_IME_CONTROL, (int)Win32.IMEControl.IMC_GETOPENSTATUS, 0);
+            IntPtr hRet = Win32.SendMessage(ret, (UInt32)Win32.WM_IME_CONTROL, (int)Win32.IMC_GETOPENSTATUS, 0);
             if (hRet != IntPtr.Zero)
             {
                 //IMEがオン
