@@ -95,15 +95,15 @@ namespace BELMENIA
             public int cbSize;
             public int flags;
             /// <summary>
-            /// Handles are declared as int, which matches the native layout only in a 32-bit
-            /// process.
+            /// Handles are pointer-sized, so the layout matches the native one in 32-bit and
+            /// 64-bit processes alike.
             /// </summary>
-            public int hwndActive;
-            public int hwndFocus;
-            public int hwndCapture;
-            public int hwndMenuOwner;
-            public int hwndMoveSize;
-            public int hwndCaret;
+            public IntPtr hwndActive;
+            public IntPtr hwndFocus;
+            public IntPtr hwndCapture;
+            public IntPtr hwndMenuOwner;
+            public IntPtr hwndMoveSize;
+            public IntPtr hwndCaret;
             /// <summary>
             /// rcCaret is in client coordinates of hwndCaret, not screen coordinates.
             /// </summary>
