@@ -261,6 +261,9 @@ namespace BELMENIA
                 //復元失敗した場合はメッセージを出して保存
                 MessageBox.Show("設定を読み込むことができませんでした。\r\n設定を初期化します。（初回起動時には必ず初期化されます）", "prinofen：設定読み込みエラー");
 
+                //既定値に初期化
+                configData.InitializeConfigData();
+
                 //XMLに保存
                 if (!configData.SerializeConfigData())
                 {
