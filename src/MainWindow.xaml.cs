@@ -109,8 +109,9 @@ namespace BELMENIA
                 else if (CONFIG_SignType == SignType.None)
                 {
                     ChangeToNoneSign();
-                    // Returning here skips the show and hide below, so the swapped-in sign stays
-                    // hidden and the old one stays as it was.
+                    // The swapped-out sign is hidden here. Returning skips the show below, so the
+                    // swapped-in sign stays hidden.
+                    oldSign.HideWithAnimation();
                     return;
                 }
             }
