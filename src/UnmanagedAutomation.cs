@@ -43,6 +43,7 @@ namespace BELMENIA
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
+				wrappedEventHandler = null;
 			}
 		}
 		
@@ -59,6 +60,7 @@ namespace BELMENIA
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
+				wrappedFocusHandler = null;
 				return false;
 			}
 		}
@@ -79,11 +81,12 @@ namespace BELMENIA
 			try {
 				if (wrappedPropertyHandler != null) return;
 
-				wrappedPropertyHandler = new WrappedPropertyChangedEventHandler(AutomationElement.StructureChangedEvent, element, handler);
+				wrappedPropertyHandler = new WrappedPropertyChangedEventHandler(AutomationElement.AutomationPropertyChangedEvent, element, handler);
 				_core.AddPropertyChangedEventHandler(element.IUIAutomationElement, (UIAutomationClient.TreeScope)scope, _core.CreateCacheRequest(), wrappedPropertyHandler, propertiesArray);
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
+				wrappedPropertyHandler = null;
 			}
 		}
 
@@ -98,6 +101,7 @@ namespace BELMENIA
 				}
 				catch (System.Runtime.InteropServices.COMException)
 				{
+					wrappedStructureHandler = null;
 				}
 		}
 
