@@ -97,6 +97,7 @@ namespace BELMENIA
                         this.IsTraceable = false;
                         UnmanagedAutomation.RemoveFocusChangedEventHandler(this.handler_FocusChanged);
                         UnmanagedAutomation.ReleaseIUIAutomation();
+                        ImeCheck.ImeStateChanged -= this.ImeStateChangedCallback;
                         this.handler_FocusChanged = null;
                     }
                     finally
