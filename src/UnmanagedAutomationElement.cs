@@ -149,6 +149,8 @@ namespace BELMENIA
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
+				// The caller must learn that focus did not move.
+				throw;
 			}
 		}
 		/// <summary>
