@@ -41,8 +41,8 @@ namespace BELMENIA
             // overlay never takes focus from the field it marks, lets mouse input pass through,
             // and stays off the taskbar and Alt+Tab. This must run after the handle exists, which
             // is why it sits in OnSourceInitialized.
-            var exStyle = Win32.GetWindowLong(hwnd, -20) | 0x08000000 | 0x00000020 | 0x00000080;
-            Win32.SetWindowLong(hwnd, -20, exStyle);
+            var exStyle = Win32.GetWindowLong(hwnd, Win32.GWL_EXSTYLE) | Win32.WS_EX_NOACTIVATE | Win32.WS_EX_TRANSPARENT | Win32.WS_EX_TOOLWINDOW;
+            Win32.SetWindowLong(hwnd, Win32.GWL_EXSTYLE, exStyle);
 
             var source = HwndSource.FromHwnd(hwnd);
             // The hook backs up WS_EX_NOACTIVATE: a click that reaches the window is still refused
@@ -58,9 +58,9 @@ namespace BELMENIA
         {
             switch (msg)
             {
-                case 0x0021: // WM_MOUSEACTIVATE
+                case Win32.WM_MOUSEACTIVATE:
                     handled = true;
-                    return new IntPtr(3); // MA_NOACTIVATE
+                    return new IntPtr(Win32.MA_NOACTIVATE);
             }
 
             return IntPtr.Zero;
