@@ -19,7 +19,7 @@ namespace BELMENIA
         private SignImageManager signManager;
         private Color CONFIG_SignOnColor;
         private Color CONFIG_SignOffColor;
-        private double CONFIG_SignOpaciity;
+        private double CONFIG_SignOpacity;
         private SignType CONFIG_SignType;
         private int CONFIG_HeightThreshold;
         private int CONFIG_SignHideTime;
@@ -247,14 +247,14 @@ namespace BELMENIA
 
         private void UnfocusedCallback()
         {
-            Dispatcher.Invoke(new Action(UnmanagedUnfocusInvoke));
+            Dispatcher.Invoke(new Action(UnfocusedInvoke));
         }
 
         /// <summary>
         /// Also used before opening settings, so the marker is hidden and the mouse-following timer
         /// stops during the dialog.
         /// </summary>
-        private void UnmanagedUnfocusInvoke()
+        private void UnfocusedInvoke()
         {
             newSign.HideWithAnimation();
 
@@ -365,7 +365,7 @@ namespace BELMENIA
 
             configWnd = new ConfigWindow();
             configWnd.Owner = this;
-            UnmanagedUnfocusInvoke();
+            UnfocusedInvoke();
             if (configWnd.ShowConfigWindow(config))
             {
                 // Settings are applied before they are saved, so a failed save still leaves the
@@ -427,9 +427,9 @@ namespace BELMENIA
                 oldSign.OffCheckSignImage = signManager.OffCheckSignImage;
             }
             // 透明度
-            CONFIG_SignOpaciity = config.SignOpacity;
-            newSign.SignOpacity = CONFIG_SignOpaciity;
-            oldSign.SignOpacity = CONFIG_SignOpaciity;
+            CONFIG_SignOpacity = config.SignOpacity;
+            newSign.SignOpacity = CONFIG_SignOpacity;
+            oldSign.SignOpacity = CONFIG_SignOpacity;
             // サインを隠す
             CONFIG_IsSignHide = config.IsSignHide;
             // 隠すまでの時間

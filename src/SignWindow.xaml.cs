@@ -233,8 +233,8 @@ namespace BELMENIA
 		{
 			// The same method serves both sign types by choosing the on and off grids that match
 			// SignType.
-			var onLineSignGrid = (this.SignType == SignType.Line) ? this.onLineSignGrid : this.onCheckSignGrid;
-			var offLineSignGrid = (this.SignType == SignType.Line) ? this.offLineSignGrid : this.offCheckSignGrid;
+			var onSignGrid = (this.SignType == SignType.Line) ? this.onLineSignGrid : this.onCheckSignGrid;
+			var offSignGrid = (this.SignType == SignType.Line) ? this.offLineSignGrid : this.offCheckSignGrid;
 
 			double onToValue = this.IsImeOn ? 1 : 0;
 			double offToValue = this.IsImeOn ? 0 : 1;
@@ -244,27 +244,27 @@ namespace BELMENIA
 			var animationOn = new DoubleAnimation(onToValue, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000 / 2)));
 			var animationOff = new DoubleAnimation(offToValue, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000 / 2)));
 
-			onLineSignGrid.BeginAnimation(Grid.OpacityProperty, animationOn);
-			offLineSignGrid.BeginAnimation(Grid.OpacityProperty, animationOff);
+			onSignGrid.BeginAnimation(Grid.OpacityProperty, animationOn);
+			offSignGrid.BeginAnimation(Grid.OpacityProperty, animationOff);
 		}
 		/// <summary>
 		/// IMEモードを即時切り替える値をセットします。
 		/// </summary>
 		public void ImeOnOffImmediate()
 		{
-			var onLineSignGrid = (this.SignType == SignType.Line) ? this.onLineSignGrid : this.onCheckSignGrid;
-			var offLineSignGrid = (this.SignType == SignType.Line) ? this.offLineSignGrid : this.offCheckSignGrid;
+			var onSignGrid = (this.SignType == SignType.Line) ? this.onLineSignGrid : this.onCheckSignGrid;
+			var offSignGrid = (this.SignType == SignType.Line) ? this.offLineSignGrid : this.offCheckSignGrid;
 
 			double onValue = this.IsImeOn ? 1 : 0;
 			double offValue = this.IsImeOn ? 0 : 1;
 
 			// Running opacity animations must be removed before direct assignment, or they
 			// override the new values.
-			onLineSignGrid.BeginAnimation(Grid.OpacityProperty, null);
-			offLineSignGrid.BeginAnimation(Grid.OpacityProperty, null);
+			onSignGrid.BeginAnimation(Grid.OpacityProperty, null);
+			offSignGrid.BeginAnimation(Grid.OpacityProperty, null);
 
-			onLineSignGrid.Opacity = onValue;
-			offLineSignGrid.Opacity = offValue;
+			onSignGrid.Opacity = onValue;
+			offSignGrid.Opacity = offValue;
 		}
 
 

@@ -170,7 +170,7 @@ namespace BELMENIA
 			}
 		}
 
-		public static void RemoveChangedEventHandler(UnmanagedAutomationElement element, UnmanagedStructureChangedEventHandler handler)
+		public static void RemoveStructureChangedEventHandler(UnmanagedAutomationElement element, UnmanagedStructureChangedEventHandler handler)
 		{
 			try
 			{

@@ -203,33 +203,33 @@ namespace BELMENIA
             WriteableBitmap wbmImage;
 
             //画像のピクセル取得
-            byte[] bPixcel = new byte[arg_image.PixelHeight * arg_image.PixelWidth * 4];
+            byte[] bPixel = new byte[arg_image.PixelHeight * arg_image.PixelWidth * 4];
             // The buffer and a stride of width times 4 assume a 32-bit format with bytes in B, G,
             // R, alpha order, such as Bgra32. The source images must decode to such a format.
-            arg_image.CopyPixels(bPixcel, arg_image.PixelWidth * 4, 0);
+            arg_image.CopyPixels(bPixel, arg_image.PixelWidth * 4, 0);
 
             //ビットマップ画像作成
             wbmImage = new WriteableBitmap(arg_image.PixelWidth, arg_image.PixelHeight, arg_image.DpiX, arg_image.DpiY, arg_image.Format, arg_image.Palette);
 
             //ビットマップ画像に色付け
             wbmImage.Lock();
-            for (int i = 0; i < bPixcel.Length; i += 4)
+            for (int i = 0; i < bPixel.Length; i += 4)
             {
                 // Fully transparent pixels are skipped. Alpha is never changed, so the outline and
                 // soft edges of the shape keep their transparency.
-                if (bPixcel[i + 3] != 0)
+                if (bPixel[i + 3] != 0)
                 {
                     // Each channel becomes the target scaled by the source's darkness. A black
                     // source (0) gives the full target and a white one (255) gives 0. With target
                     // 200 and source 51: 200 × 204 / 255 = 160.
-                    bPixcel[i] = (byte)(((double)arg_color.B * ((double)255 - (double)bPixcel[i])) / 255);
-                    bPixcel[i + 1] = (byte)(((double)arg_color.G * ((double)255 - (double)bPixcel[i + 1])) / 255);
-                    bPixcel[i + 2] = (byte)(((double)arg_color.R * ((double)255 - (double)bPixcel[i + 2])) / 255);
+                    bPixel[i] = (byte)(((double)arg_color.B * ((double)255 - (double)bPixel[i])) / 255);
+                    bPixel[i + 1] = (byte)(((double)arg_color.G * ((double)255 - (double)bPixel[i + 1])) / 255);
+                    bPixel[i + 2] = (byte)(((double)arg_color.R * ((double)255 - (double)bPixel[i + 2])) / 255);
                 }
             }
             // Format and palette were copied from the source, so the edited bytes are written back
             // with the same layout and stride.
-            wbmImage.WritePixels(new System.Windows.Int32Rect(0, 0, arg_image.PixelWidth, arg_image.PixelHeight), bPixcel, arg_image.PixelWidth * 4, 0);
+            wbmImage.WritePixels(new System.Windows.Int32Rect(0, 0, arg_image.PixelWidth, arg_image.PixelHeight), bPixel, arg_image.PixelWidth * 4, 0);
             wbmImage.Unlock();
 
             return wbmImage;
