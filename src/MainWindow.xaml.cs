@@ -229,7 +229,7 @@ namespace BELMENIA
             Win32.GetCursorPos(out point);
             // The cursor position is in device pixels, so it needs the same DIP conversion as the
             // focus rectangle.
-            Point dippoint = trans.DotToDip((Point)point);
+            Point dippoint = trans.DotToDip(point);
 
             // The check sign is always 50 wide and is placed 45 DIP up and left of the cursor, so
             // it sits near the pointer's top-left.

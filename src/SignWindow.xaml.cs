@@ -29,9 +29,9 @@ namespace BELMENIA
 		#region 署名のサイズ
 		/// <summary>
 		/// Base animation length in milliseconds; durations use TIME_ANIMATION * 10000 ticks, so
-		/// 0x7d (125) ms becomes 1,250,000 ticks.
+		/// 125 ms becomes 1,250,000 ticks.
 		/// </summary>
-		readonly int TIME_ANIMATION = 0x7d;
+		readonly int TIME_ANIMATION = 125;
 		double SIGN_LINE_HEIGHT = 45D;
 		double SIGN_CHECK_SIZE = 40D;
 		#endregion
@@ -180,7 +180,7 @@ namespace BELMENIA
 			this.Topmost = true; //最前面表示にしないと深い階層で表示されないので再表示時などに必要です
 
 			//フェードイン
-			var opacity = new DoubleAnimation(this.SignOpacity, new Duration(new TimeSpan(this.TIME_ANIMATION * (long)10000 / (long)5)));
+			var opacity = new DoubleAnimation(this.SignOpacity, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000 / 5)));
 			this.BeginAnimation(Window.OpacityProperty, opacity);
 
 			this.HideTimerStart();
@@ -188,7 +188,7 @@ namespace BELMENIA
 		public void HideWithAnimation()
 		{
 			//フェードアウト
-			var opacity = new DoubleAnimation(0, new Duration(new TimeSpan(this.TIME_ANIMATION * (long)10000)));
+			var opacity = new DoubleAnimation(0, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000)));
 			this.BeginAnimation(Window.OpacityProperty, opacity);
 		}
 		public void ShowImmediate()
@@ -241,8 +241,8 @@ namespace BELMENIA
 
 			// Cross-fade lasts half the base time, 62.5 ms, and the on and off grids run at once
 			// so one rises while the other falls.
-			var animationOn = new DoubleAnimation(onToValue, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000 / 2)));
-			var animationOff = new DoubleAnimation(offToValue, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000 / 2)));
+			var animationOn = new DoubleAnimation(onToValue, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000 / 2)));
+			var animationOff = new DoubleAnimation(offToValue, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000 / 2)));
 
 			onSignGrid.BeginAnimation(Grid.OpacityProperty, animationOn);
 			offSignGrid.BeginAnimation(Grid.OpacityProperty, animationOff);
@@ -275,8 +275,8 @@ namespace BELMENIA
 		public void MoveWindowWithAnimation(Point arg_point)
 		{
 			// Top and Left animate separately with the full base time, so a move lasts 125 ms.
-			var animation_top = new DoubleAnimation(arg_point.Y, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000)));
-			var animation_left = new DoubleAnimation(arg_point.X, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000)));
+			var animation_top = new DoubleAnimation(arg_point.Y, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000)));
+			var animation_left = new DoubleAnimation(arg_point.X, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000)));
 
 			this.BeginAnimation(Window.TopProperty, animation_top);
 			this.BeginAnimation(Window.LeftProperty, animation_left);
@@ -300,7 +300,7 @@ namespace BELMENIA
 		/// <param name="arg_width">横幅</param>
 		public void SetWidthWithAnimation(double arg_width)
 		{
-			var animation_width = new DoubleAnimation(arg_width, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000 / 2)));
+			var animation_width = new DoubleAnimation(arg_width, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000 / 2)));
 
 			this.BeginAnimation(Window.WidthProperty, animation_width);
 		}
@@ -328,7 +328,7 @@ namespace BELMENIA
 		}
 		public void SetHeightWithAnimation(double arg_height)
 		{
-			var animation_height = new DoubleAnimation(arg_height, new Duration(new TimeSpan((long)this.TIME_ANIMATION * 10000 / 2)));
+			var animation_height = new DoubleAnimation(arg_height, new Duration(new TimeSpan(this.TIME_ANIMATION * 10000 / 2)));
 
 			this.BeginAnimation(Window.HeightProperty, animation_height);
 		}

@@ -168,8 +168,8 @@ namespace BELMENIA
 				bool isClickable = ( iuiElement.GetClickablePoint(out clickablePt) != 0 );
 				if (isClickable)
 				{
-					pt.X = (double)clickablePt.x;
-					pt.Y = (double)clickablePt.y;
+					pt.X = clickablePt.x;
+					pt.Y = clickablePt.y;
 				}
 				return isClickable;
 			}

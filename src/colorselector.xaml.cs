@@ -83,7 +83,7 @@ namespace BELMENIA
             foreach (var item in properties)
             {
                 // プロパティから色情報を取り出す
-                Color c = ((Color?)item.GetValue(null, null)).Value;
+                Color c = (Color)item.GetValue(null, null);
 
                 // 色選択用コンボボックスアイテムを生成する
                 ComboBoxItem cbi = new ComboBoxItem();
@@ -138,12 +138,12 @@ namespace BELMENIA
             //（一旦未選択になる動きへの対応）
             if (this.colorComboBox.SelectedIndex != -1)
             {
-                // Every item is a ComboBoxItem built above with a Color in Tag, so the cast and
-                // unwrap hold. Index -1, reached through the setter, is filtered out first.
+                // Every item is a ComboBoxItem built above with a Color in Tag, so the casts
+                // hold. Index -1, reached through the setter, is filtered out first.
                 ComboBoxItem item = this.colorComboBox.SelectedItem as ComboBoxItem;
 
                 // コンボボックスの色プロパティ
-                Color c = ((Color?)item.Tag).Value;
+                Color c = (Color)item.Tag;
 
                 // 色が異なる場合のみ色プロパティを更新する
                 if (c != this.SelectedColor)

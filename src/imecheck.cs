@@ -89,9 +89,9 @@ namespace BELMENIA
         {
             Win32.GUITHREADINFO GUIInfo = GetGuiInfo();
 
-            IntPtr imeWnd = Win32.ImmGetDefaultIMEWnd((IntPtr)GUIInfo.hwndFocus);
+            IntPtr imeWnd = Win32.ImmGetDefaultIMEWnd(GUIInfo.hwndFocus);
             // IMC_GETOPENSTATUS answers nonzero while the IME is open.
-            IntPtr hRet = Win32.SendMessage(imeWnd, (UInt32)Win32.WM_IME_CONTROL, (int)Win32.IMC_GETOPENSTATUS, 0);
+            IntPtr hRet = Win32.SendMessage(imeWnd, Win32.WM_IME_CONTROL, Win32.IMC_GETOPENSTATUS, 0);
             if (hRet != IntPtr.Zero)
             {
                 //IMEがオン

@@ -222,9 +222,9 @@ namespace BELMENIA
                     // Each channel becomes the target scaled by the source's darkness. A black
                     // source (0) gives the full target and a white one (255) gives 0. With target
                     // 200 and source 51: 200 × 204 / 255 = 160.
-                    bPixel[i] = (byte)(((double)arg_color.B * ((double)255 - (double)bPixel[i])) / 255);
-                    bPixel[i + 1] = (byte)(((double)arg_color.G * ((double)255 - (double)bPixel[i + 1])) / 255);
-                    bPixel[i + 2] = (byte)(((double)arg_color.R * ((double)255 - (double)bPixel[i + 2])) / 255);
+                    bPixel[i] = (byte)(arg_color.B * (255 - bPixel[i]) / 255);
+                    bPixel[i + 1] = (byte)(arg_color.G * (255 - bPixel[i + 1]) / 255);
+                    bPixel[i + 2] = (byte)(arg_color.R * (255 - bPixel[i + 2]) / 255);
                 }
             }
             // Format and palette were copied from the source, so the edited bytes are written back
