@@ -26,7 +26,7 @@ namespace BELMENIA
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(_core);
 					_core = null;
 				}
-			} catch (Exception e) {
+			} catch (Exception) {
 				
 			}
 		}
@@ -72,7 +72,7 @@ namespace BELMENIA
 		{
 			// At least one property is required; this is checked before any COM call is made.
 			if (properties.Length == 0) {
-				throw new ArgumentException(("AtLeastOnePropertyMustBeSpecified"));
+				throw new ArgumentException("AtLeastOnePropertyMustBeSpecified");
 			}
 			int[] propertiesArray = new int[properties.Length];
 			for (int i = 0; i < properties.Length; i++) {

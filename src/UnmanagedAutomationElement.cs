@@ -75,7 +75,7 @@ namespace BELMENIA
 					System.Runtime.InteropServices.Marshal.ReleaseComObject(iuiElement);
 					iuiElement = null;
 				}
-			} catch (Exception e) {
+			} catch (Exception) {
 				
 			}
 		}

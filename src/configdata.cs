@@ -37,7 +37,7 @@ namespace BELMENIA
         /// <summary>
         /// 設定内容保持用コンテナ
         /// </summary>
-        ConfigDataContainer container=default(ConfigDataContainer);
+        ConfigDataContainer container;
 
         /// <summary>
         /// 設定情報ファイルのパス
