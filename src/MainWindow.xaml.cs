@@ -379,17 +379,9 @@ namespace BELMENIA
 
         private void InitializeConfigData()
         {
-            config = ConfigData.GetObject("config.xml");
-
             // If reading fails, including the first run when no file exists, defaults are written
             // back so the next start finds a file.
-            if (!config.DeserializeConfigData())
-            {
-                System.Windows.MessageBox.Show("設定を読み込むことができませんでした。\r\n設定を初期化します。（初回起動時には必ず初期化されます）",
-                    "prinofen：設定読み込みエラー");
-                config.InitializeConfigData();
-                SerializeConfigData();
-            }
+            config = ConfigData.GetInitializedConfigData("config.xml");
         }
 
         private void SerializeConfigData()
